@@ -208,6 +208,26 @@ namespace RTedge
         }
     }//public static class EGDEFINE {
 
+    /// <summary>
+    /// Service control requests, as the EGMSG codes they arrive with.
+    /// </summary>
+    public enum eREQCMD : int
+    {
+        STOP = (int)EGDEFINE.EGMSG.EM_SERVICE_STOP,
+        RUN = (int)EGDEFINE.EGMSG.EM_SERVICE_RUN,
+        PAUSE = (int)EGDEFINE.EGMSG.EM_SERVICE_PAUSE
+    }
+
+    public enum eEGELEMENTARY : int
+    {
+        UDINT = (int)EGDEFINE.egTagDataType.UInt32
+    }
+
+    public enum eSTARTUP : int
+    {
+        RUNNING = 1
+    }
+
 
 
 

@@ -12,7 +12,7 @@ namespace RTedge
         /// <summary>
         /// Instance handler used by UserMessageWrap; null means messages are answered with -1.
         /// </summary>
-        public edge_API.InstanceMessageHandler mInstMessFunc;
+        public InstanceMessageHandler mInstMessFunc;
         public edge_API.CallbackDelegate mCallbackMessFunc;
 
         /// <summary>
