@@ -27,4 +27,14 @@ namespace EgWebSvr
         }
     }
 
+    static class Program
+    {
+        [System.STAThread]
+        static void Main()
+        {
+            new EdgeService().Startup();
+            Application.Run(new Form { Text = "EgWebSvr" });
+        }
+    }
+
 }

@@ -1,6 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Threading;
+using RTedge;
+using Xunit;
 
 namespace EdgeWeb.Tests
 {
@@ -29,6 +33,38 @@ namespace EdgeWeb.Tests
                 Thread.Sleep(25);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Starts EgWebSvr.exe as its users do, with the shipped definition and a fresh store, and
+        /// waits for its first Live tick. Needs an X display (the README runs the tests under Xvfb).
+        /// </summary>
+        public static Process StartService(StringBuilder log)
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            EdgeEnv.Use(File.ReadAllText(Path.Combine(dir, "system.def")), "EgWebSvr");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "EgWebSvr.exe");
+            psi.WorkingDirectory = dir;
+            psi.UseShellExecute = false;
+            psi.RedirectStandardError = true;
+            Process p = Process.Start(psi);
+            p.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
+            p.BeginErrorReadLine();
+            Assert.True(WaitFor(() => Read("SERVICE.EgWebSvr.Live") is uint && (uint)Read("SERVICE.EgWebSvr.Live") > 0));
+            return p;
+        }
+
+        public static void Stop(Process p)
+        {
+            if (!p.HasExited) p.Kill();
+            p.WaitForExit();
+        }
+
+        public static object Read(string name)
+        {
+            object value = null;
+            new edge_API().EgTagRead(name, ref value, false);
+            return value;
         }
     }
 }
