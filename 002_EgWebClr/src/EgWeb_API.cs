@@ -237,6 +237,10 @@ namespace EgWebClr
 			{
 				Console.WriteLine(e.Message);
 			}
+			catch (TimeoutException e)
+			{
+				Console.WriteLine(e.Message);
+			}
 			finally
 			{
 				if (pipeClient != null)

@@ -7,7 +7,7 @@ using EgWebClr;
 
 namespace WEB_test
 {
-    public partial class WebSample : System.Web.UI.Page
+    public partial class WebSample : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
     {
         //ＤＬＬのAPIクラスのインスタンス
         RTedge.edge_API EGAPI = new RTedge.edge_API();
@@ -22,6 +22,11 @@ namespace WEB_test
             // Hid_result is cleared first, so an init pass or a failed init leaves the callback
             // result empty rather than stale.
             Data_Get();
+        }
+
+        public string GetCallbackResult()
+        {
+            return Hid_result.Value;
         }
         
         //データ更新

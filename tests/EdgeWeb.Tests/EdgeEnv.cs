@@ -25,9 +25,17 @@ namespace EdgeWeb.Tests
             return dir;
         }
 
-        public static bool WaitFor(Func<bool> condition)
+        /// <summary>
+        /// The definition that ships with EgWebSvr, in a fresh store.
+        /// </summary>
+        public static string UseShipped()
         {
-            for (int i = 0; i < 200; i++)
+            return Use(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "system.def")), "EgWebSvr");
+        }
+
+        public static bool WaitFor(Func<bool> condition, int tries = 200)
+        {
+            for (int i = 0; i < tries; i++)
             {
                 if (condition()) return true;
                 Thread.Sleep(25);
@@ -36,13 +44,12 @@ namespace EdgeWeb.Tests
         }
 
         /// <summary>
-        /// Starts EgWebSvr.exe as its users do, with the shipped definition and a fresh store, and
-        /// waits for its first Live tick. Needs an X display (the README runs the tests under Xvfb).
+        /// Starts EgWebSvr.exe as its users do, in the store that UseShipped set, and waits for its
+        /// first Live tick. Needs an X display (the README runs the tests under Xvfb).
         /// </summary>
         public static Process StartService(StringBuilder log)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            EdgeEnv.Use(File.ReadAllText(Path.Combine(dir, "system.def")), "EgWebSvr");
             ProcessStartInfo psi = new ProcessStartInfo("mono", "EgWebSvr.exe");
             psi.WorkingDirectory = dir;
             psi.UseShellExecute = false;
@@ -54,9 +61,12 @@ namespace EdgeWeb.Tests
             return p;
         }
 
+        /// <summary>
+        /// SIGTERM, which ends EgWebSvr and lets start-site.sh end its servers.
+        /// </summary>
         public static void Stop(Process p)
         {
-            if (!p.HasExited) p.Kill();
+            if (!p.HasExited) Process.Start("kill", "-TERM " + p.Id).WaitForExit();
             p.WaitForExit();
         }
 

@@ -15,6 +15,7 @@ namespace EdgeWeb.Tests
         [Fact]
         public void StartupServesTheListsAndEgWebClrReadsThemAndCountsThePage()
         {
+            EdgeEnv.UseShipped();
             Process p = EdgeEnv.StartService(new StringBuilder());
             try
             {
@@ -47,6 +48,7 @@ namespace EdgeWeb.Tests
         public void MessagesRunPauseDebugAndStopTheProgram()
         {
             StringBuilder log = new StringBuilder();
+            EdgeEnv.UseShipped();
             Process p = EdgeEnv.StartService(log);
             edge_API api = new edge_API();
             try
