@@ -377,6 +377,16 @@ int _EgFW_GetMailBox(EGMAILBOX *p, int index)
 
 /* ---- API entry points (edge_API) ---- */
 
+/* Creates the tags that a ref list names and the store lacks. */
+static void create_refs(const SYSDEF *def, const int *list, int count)
+{
+    for (int i = 0; i < count; i++)
+    {
+        const TAGDEF *t = &def->tags[list[i]];
+        create_tag(t->name, t->type, t->size, t->address, t->comment);
+    }
+}
+
 int EgAPI_Init(EDGECONFIG config, MessageFunc callback)
 {
     char name[9];
@@ -395,12 +405,9 @@ int EgAPI_Init(EDGECONFIG config, MessageFunc callback)
             free(def);
             return -1;
         }
-        for (int i = 0; i < def->nIn + def->nOut + def->nRef; i++)
-        {
-            int idx = i < def->nIn ? def->in[i] : i < def->nIn + def->nOut ? def->out[i - def->nIn] : def->ref[i - def->nIn - def->nOut];
-            const TAGDEF *t = &def->tags[idx];
-            create_tag(t->name, t->type, t->size, t->address, t->comment);
-        }
+        create_refs(def, def->in, def->nIn);
+        create_refs(def, def->out, def->nOut);
+        create_refs(def, def->ref, def->nRef);
     }
     if (!g_running) free(g_def);
     g_def = def;
@@ -442,10 +449,9 @@ int EgAPI_TagWrite(const char *name, const unsigned char *value, int len)
     char path[4096];
     TAGFILE head;
     unsigned char *data = calloc(65536, 1);
-    int rtn = read_tag(name, &head, data, 65536);
+    int rtn = read_tag(name, &head, data, 0);
     if (rtn == 0)
     {
-        memset(data, 0, head.size);
         memcpy(data, value, len < head.size ? len : head.size);
         store_path(path, sizeof path, "tags", name);
         rtn = write_file(path, &head, sizeof head, data, head.size);
