@@ -67,8 +67,8 @@ namespace EgWebSvr
                 int len = 0;
 
                 // If the stream has ended, ReadByte returns -1, so the length becomes negative and
-                // the byte array allocation throws an OverflowException, which the pipe loop
-                // catches.
+                // the byte array allocation throws an OverflowException (an OutOfMemoryException
+                // on Mono), which the pipe loop catches.
                 len = ioStream.ReadByte() * 256;
                 len += ioStream.ReadByte();
                 byte[] inBuffer = new byte[len];
@@ -142,7 +142,7 @@ namespace EgWebSvr
                             if (query == "end") break;
                         }
                     }
-                    catch(System.OverflowException)
+                    catch(System.Exception e) when (e is System.OverflowException || e is System.OutOfMemoryException)
                     {
                     }
                     finally

@@ -35,6 +35,10 @@ namespace EdgeWeb.Tests
                 Assert.Equal("SERVICE.EgWebSvr.PageOpenCnt", EgWeb_API.tagRef_CNTL_List[5].Name);
                 Assert.Equal(4, EgWeb_API.tagRef_CNTL_List[5].Size);
 
+                // The first client closed the pipe without "end"; the next one is served too.
+                Assert.Equal(0, EgWeb_API.EgWebInit());
+                Assert.Equal(6, EgWeb_API.tagRef_IN_List.Count);
+
                 Assert.Equal(0, EgWeb_API.EgWebPageCount());
                 Assert.Equal(1u, EdgeEnv.Read("SERVICE.EgWebSvr.PageOpenCnt"));
             }
