@@ -142,7 +142,10 @@ namespace EgWebSvr
                             if (query == "end") break;
                         }
                     }
-                    catch(System.Exception e) when (e is System.OverflowException || e is System.OutOfMemoryException)
+                    catch(System.OverflowException)
+                    {
+                    }
+                    catch(System.OutOfMemoryException)
                     {
                     }
                     finally
