@@ -355,8 +355,8 @@ namespace RTedge
         
         /// <summary>
         /// Copies raw bytes into a new instance of objDes's struct type and replaces objDes with
-        /// it. Returns 0 on success, -1 on any failure. bySrc should be at least Marshal.SizeOf of
-        /// that type, since PtrToStructure reads that many bytes from a block of only bySrc.Length.
+        /// it. Returns 0 on success, -1 on any failure. bySrc must be at least Marshal.SizeOf of
+        /// that type; a shorter array makes Copy throw and the method returns -1.
         /// </summary>
         public static int fnByToObj(byte[] bySrc, ref object objDes)
         {
@@ -366,9 +366,8 @@ namespace RTedge
 
             try
             {
-                // The block is sized to the source bytes, not to lSize.
-                ptr = Marshal.AllocHGlobal(bySrc.Length);//戻したい大きさ
-                Marshal.Copy(bySrc, 0, ptr, bySrc.Length);
+                ptr = Marshal.AllocHGlobal(lSize);//戻したい大きさ
+                Marshal.Copy(bySrc, 0, ptr, lSize);
                 objDes = Marshal.PtrToStructure(ptr, objDes.GetType());
 
             }

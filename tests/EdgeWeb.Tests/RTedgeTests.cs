@@ -182,6 +182,8 @@ namespace EdgeWeb.Tests
 
             byte[] shortBuf = new byte[2];
             Assert.Equal(-1, egCommonFunc.fnObjToBy(12345678L, ref shortBuf));
+            object longValue = 0L;
+            Assert.Equal(-1, egCommonFunc.fnByToObj(shortBuf, ref longValue));
         }
     }
 }
