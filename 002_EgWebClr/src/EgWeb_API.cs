@@ -42,7 +42,13 @@ namespace EgWebClr
 				len = ioStream.ReadByte() * 256;
 				len += ioStream.ReadByte();
 				var inBuffer = new byte[len];
-				ioStream.Read(inBuffer, 0, len);
+				// A pipe may hand the message over in pieces, so read until len bytes have come.
+				int readLen = 0;
+				int n;
+				while (readLen < len && (n = ioStream.Read(inBuffer, readLen, len - readLen)) > 0)
+				{
+					readLen += n;
+				}
  
 				return streamEncoding.GetString(inBuffer);
 			}

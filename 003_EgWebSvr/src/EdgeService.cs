@@ -72,9 +72,13 @@ namespace EgWebSvr
                 len = ioStream.ReadByte() * 256;
                 len += ioStream.ReadByte();
                 byte[] inBuffer = new byte[len];
-                // A single Read may return fewer than len bytes on a pipe; the return value is not
-                // checked, so any unread tail stays zero.
-                ioStream.Read(inBuffer, 0, len);
+                // A pipe may hand the message over in pieces, so read until len bytes have come.
+                int readLen = 0;
+                int n;
+                while (readLen < len && (n = ioStream.Read(inBuffer, readLen, len - readLen)) > 0)
+                {
+                    readLen += n;
+                }
 
                 return streamEncoding.GetString(inBuffer);
             }

@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Pipes;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using EgWebClr;
 using EgWebSvr;
 using RTedge;
@@ -35,6 +37,17 @@ namespace EdgeWeb.Tests
                 Assert.Equal("SERVICE.EgWebSvr.PageOpenCnt", EgWeb_API.tagRef_CNTL_List[5].Name);
                 Assert.Equal(4, EgWeb_API.tagRef_CNTL_List[5].Size);
 
+                // A request that comes in two pieces is read whole.
+                using (NamedPipeClientStream client = new NamedPipeClientStream(".", "EdgeWebPipe", PipeDirection.InOut))
+                {
+                    client.Connect(1000);
+                    client.Write(Encoding.UTF8.GetBytes("\0\tTag"), 0, 5);
+                    client.Flush();
+                    Thread.Sleep(200);
+                    client.Write(Encoding.UTF8.GetBytes("Ref_IN"), 0, 6);
+                    Assert.StartsWith("SERVICE.IoSmpl.IN.Int,", new EdgeService.StreamString(client).ReadString());
+                }
+
                 // The first client closed the pipe without "end"; the next one is served too.
                 Assert.Equal(0, EgWeb_API.EgWebInit());
                 Assert.Equal(6, EgWeb_API.tagRef_IN_List.Count);
@@ -46,6 +59,39 @@ namespace EdgeWeb.Tests
             {
                 EdgeEnv.Stop(p);
             }
+        }
+
+        [Fact]
+        public void EgWebInitReadsRepliesThatComeInPieces()
+        {
+            EgWeb_API.tagRef_IN_List.Clear();
+            EgWeb_API.tagRef_OUT_List.Clear();
+            EgWeb_API.tagRef_CNTL_List.Clear();
+            Task server = Task.Run(() =>
+            {
+                using (NamedPipeServerStream pipe = new NamedPipeServerStream("EdgeWebPipe", PipeDirection.InOut, 1))
+                {
+                    pipe.WaitForConnection();
+                    foreach (string reply in new[] { "A,1,1,X", "B,3,1,Y", "C,6,4," })
+                    {
+                        new EdgeService.StreamString(pipe).ReadString();
+                        byte[] bytes = Encoding.UTF8.GetBytes(reply);
+                        pipe.Write(new byte[] { 0, (byte)bytes.Length, bytes[0], bytes[1] }, 0, 4);
+                        pipe.Flush();
+                        Thread.Sleep(200);
+                        pipe.Write(bytes, 2, bytes.Length - 2);
+                        pipe.Flush();
+                    }
+                }
+            });
+            Assert.Equal(0, EgWeb_API.EgWebInit());
+            Assert.True(server.Wait(5000));
+            Assert.Equal("A", EgWeb_API.tagRef_IN_List[0].Name);
+            Assert.Equal("Y", EgWeb_API.tagRef_OUT_List[0].Address);
+            Assert.Equal(4, EgWeb_API.tagRef_CNTL_List[0].Size);
+            EgWeb_API.tagRef_IN_List.Clear();
+            EgWeb_API.tagRef_OUT_List.Clear();
+            EgWeb_API.tagRef_CNTL_List.Clear();
         }
 
         [Fact]
