@@ -152,6 +152,9 @@ namespace EgWebSvr
                     catch(System.OutOfMemoryException)
                     {
                     }
+                    catch(System.IO.IOException)
+                    {
+                    }
                     finally
                     {
                         if(pipeServer != null)
@@ -372,11 +375,11 @@ namespace EgWebSvr
             EGAPI = new RTedge.edge_API();
             RTedge.edge_API.EDGECONFIG edgeConfig = EGAPI.EDGE_CONFIG_DEFAULT;
             edgeConfig.mInstMessFunc = this.MsgHandler;
-            // A failed init is only logged and startup carries on, so every later EGAPI call runs
-            // against an uninitialized API.
+            // A failed init is logged and ends startup with -1.
             if (EGAPI.EgInit(edgeConfig) != (int)RTedge.edge_API.APIRESULT.NORMAL)
             {
                 edge_FW._PrintSysLog(GetServiceName(), "ERR", "Failed to initialize. Please check the environment.");
+                return -1;
             }
 
             CreateIndicater();
@@ -438,7 +441,9 @@ namespace EgWebSvr
         public int Cleanup()
         {
             // The timer is stopped before EgFinalize so that no Live writes reach an API that has
-            // already been finalized.
+            // already been finalized; its handler is removed first, since a pass that is running
+            // starts the timer again when it ends.
+            ServiceIndLiveTimer.Elapsed -= this.OnTimedLiveIndicaterEvent;
             ServiceIndLiveTimer.Stop();
 
             EGAPI.EgFinalize();

@@ -32,7 +32,10 @@ namespace EgWebSvr
         [System.STAThread]
         static void Main()
         {
-            new EdgeService().Startup();
+            if (new EdgeService().Startup() != 0)
+            {
+                System.Environment.Exit(1);
+            }
             Application.Run(new Form { Text = "EgWebSvr" });
         }
     }

@@ -37,6 +37,13 @@ namespace EdgeWeb.Tests
                 Assert.Equal("SERVICE.EgWebSvr.PageOpenCnt", EgWeb_API.tagRef_CNTL_List[5].Name);
                 Assert.Equal(4, EgWeb_API.tagRef_CNTL_List[5].Size);
 
+                // A client that closes before the reply is written leaves the pipe served too.
+                using (NamedPipeClientStream client = new NamedPipeClientStream(".", "EdgeWebPipe", PipeDirection.InOut))
+                {
+                    client.Connect(1000);
+                    client.Write(Encoding.UTF8.GetBytes("\0\tTagRef"), 0, 8);
+                }
+                Thread.Sleep(200);
                 // A request that comes in two pieces is read whole.
                 using (NamedPipeClientStream client = new NamedPipeClientStream(".", "EdgeWebPipe", PipeDirection.InOut))
                 {
