@@ -11,6 +11,7 @@ namespace WEB_test
     {
         //ＤＬＬのAPIクラスのインスタンス
         RTedge.edge_API EGAPI = new RTedge.edge_API();
+        private static readonly object PageCountLock = new object();
 
         protected void Page_Load(object sender, EventArgs e)
         {}
@@ -104,18 +105,21 @@ namespace WEB_test
 
             try
             {
-                // The tag is read, incremented and written back as two separate calls, so two page
-                // opens at the same moment can both write the same count.
-                ifn_ret= EGAPI.EgTagRead( sttag ,ref vtData ,false);
-                if(ifn_ret==0)
+                // The tag is read, incremented and written back as two separate calls, so page opens
+                // take turns here; two at the same moment would otherwise both write the same count.
+                lock (PageCountLock)
                 {
-                    // UInt32.Parse throws on an empty or non-numeric value; the catch turns that
-                    // into -1.
-                    UInt32 a = UInt32.Parse(vtData.ToString());
-                    //カウントアップ
-                    a++;
-                    //ＴＡＧ書込
-                    ifn_ret = EGAPI.EgTagWrite( sttag , a );
+                    ifn_ret= EGAPI.EgTagRead( sttag ,ref vtData ,false);
+                    if(ifn_ret==0)
+                    {
+                        // UInt32.Parse throws on an empty or non-numeric value; the catch turns that
+                        // into -1.
+                        UInt32 a = UInt32.Parse(vtData.ToString());
+                        //カウントアップ
+                        a++;
+                        //ＴＡＧ書込
+                        ifn_ret = EGAPI.EgTagWrite( sttag , a );
+                    }
                 }
             }catch (System.Exception excep){
                 System.Console.WriteLine (excep.Message);
