@@ -22,7 +22,8 @@ namespace EdgeWeb.Tests
             try
             {
                 Assert.Equal(0u, EdgeEnv.Read("SERVICE.EgWebSvr.PageOpenCnt"));
-                Assert.Equal((byte)eSTARTUP.RUNNING, EdgeEnv.Read("SERVICE.EgWebSvr.Status"));
+                // Status is written just after Live in the same pass.
+                Assert.True(EdgeEnv.WaitFor(() => ((byte)eSTARTUP.RUNNING).Equals(EdgeEnv.Read("SERVICE.EgWebSvr.Status"))));
                 Assert.Equal(false, EdgeEnv.Read("SERVICE.EgWebSvr.Error"));
                 uint live = (uint)EdgeEnv.Read("SERVICE.EgWebSvr.Live");
                 Assert.True(EdgeEnv.WaitFor(() => (uint)EdgeEnv.Read("SERVICE.EgWebSvr.Live") > live));
@@ -54,6 +55,7 @@ namespace EdgeWeb.Tests
                     client.Write(Encoding.UTF8.GetBytes("Ref_IN"), 0, 6);
                     Assert.StartsWith("SERVICE.IoSmpl.IN.Int,", new EdgeService.StreamString(client).ReadString());
                 }
+                Thread.Sleep(200);
 
                 // The first client closed the pipe without "end"; the next one is served too.
                 Assert.Equal(0, EgWeb_API.EgWebInit());
