@@ -81,9 +81,10 @@ namespace EdgeWeb.Tests
                 using (NamedPipeServerStream pipe = new NamedPipeServerStream("EdgeWebPipe", PipeDirection.InOut, 1))
                 {
                     pipe.WaitForConnection();
+                    EdgeService.StreamString requests = new EdgeService.StreamString(pipe);
                     foreach (string reply in new[] { "A,1,1,X", "B,3,1,Y", "C,6,4," })
                     {
-                        new EdgeService.StreamString(pipe).ReadString();
+                        requests.ReadString();
                         byte[] bytes = Encoding.UTF8.GetBytes(reply);
                         pipe.Write(new byte[] { 0, (byte)bytes.Length, bytes[0], bytes[1] }, 0, 4);
                         pipe.Flush();
