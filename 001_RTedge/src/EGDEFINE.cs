@@ -13,23 +13,14 @@ namespace RTedge
         //============================= 共通部 ===================================
         public const int EG_MAX_TAGENTRY_SETTINGMAX = 100000;  //設定可能なTAGNUMの範囲は0-99999
         public const int EG_MAX_TAGENTRY = 10000;
-        /// <summary>
-        /// Matches the SizeConst 48 of EGTAGREF.Name and Address.
-        /// </summary>
         public const int EG_MAX_TAGNAME = 48;
         public const int EG_MAX_TAGCOMMENT = 48;
         public const int EG_MAX_TAGADDRESS = 48;
 
         public const int EG_MAX_DSETENTRY = 512;
-        /// <summary>
-        /// Matches the SizeConst 32 of EGCOLLECTORREF.DatasetName.
-        /// </summary>
         public const int EG_MAX_DSETNAME = 32;
         public const int EG_MAX_DSETLINK = 32;
         public const int EG_MAX_CLCTENTRY = 64;
-        /// <summary>
-        /// Matches the SizeConst 8 of EGCOLLECTORREF.CollectorName.
-        /// </summary>
         public const int EG_MAX_CLCTNAME = 8;
         public const int EG_MAX_SERVICEENTRY = 32;
         public const int EG_MAX_SERVICENAME = 8;
@@ -39,9 +30,6 @@ namespace RTedge
         public const int EG_MAX_SPACEENTRY = 32;
         public const int EG_MAX_SPACENAME = 16;
         public const int EG_MAX_MAILBOXENTRY = 64;
-        /// <summary>
-        /// Matches the SizeConst 8 of EGMAILBOX.MailBoxName.
-        /// </summary>
         public const int EG_MAX_MAILBOXNAME = 8;
 
 
@@ -344,14 +332,14 @@ namespace RTedge
     /// </summary>
     public struct EGTAGREF
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 48)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EGDEFINE.EG_MAX_TAGNAME)]
         public string Name;
         /// <summary>
         /// Keeps a zero byte after Name in the layout; a full 48-byte name field still ends in NUL
         /// there.
         /// </summary>
         public byte _nil00;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 48)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EGDEFINE.EG_MAX_TAGADDRESS)]
         public string Address;
         public byte _nil01;
         public UInt16 Type;
@@ -371,10 +359,10 @@ namespace RTedge
 
     public struct EGCOLLECTORREF
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 8)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EGDEFINE.EG_MAX_CLCTNAME)]
         public string CollectorName;
         public byte _nil00;
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EGDEFINE.EG_MAX_DSETNAME)]
         public string DatasetName;
         public byte _nil01;
 
@@ -398,7 +386,7 @@ namespace RTedge
 
     public struct EGMAILBOX
     {
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 8)]
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = EGDEFINE.EG_MAX_MAILBOXNAME)]
         public string MailBoxName;
         public byte _nil00;
         public UInt32 dwColSize;
