@@ -271,7 +271,7 @@ namespace RTedge
                         // the machine's settings.
                         if (float.TryParse(srcStr, out stfloat_ret))
                         {
-                            objdes =(float)stfloat_ret;
+                            objdes = stfloat_ret;
                         }
                         else
                         {

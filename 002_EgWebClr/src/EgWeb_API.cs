@@ -60,7 +60,7 @@ namespace EgWebClr
 				// Cut to 65535 bytes so the length fits the two-byte header.
 				if (len > UInt16.MaxValue)
 				{
-					len = (int)UInt16.MaxValue;
+					len = UInt16.MaxValue;
 				}
 				ioStream.WriteByte((byte)(len / 256));
 				ioStream.WriteByte((byte)(len & 255));
@@ -95,7 +95,7 @@ namespace EgWebClr
 					// -1.
 					uint pageCount = uint.Parse(readData.ToString());
 					pageCount++;
-					retVal = EGAPI.EgTagWrite(tagName, (object)pageCount);
+					retVal = EGAPI.EgTagWrite(tagName, pageCount);
 				}
 			}
 			catch (Exception e)

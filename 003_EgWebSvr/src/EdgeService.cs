@@ -91,7 +91,7 @@ namespace EgWebSvr
                 // bytes, which can split a multi-byte UTF-8 character.
                 if (len > UInt16.MaxValue)
                 {
-                    len = (int)UInt16.MaxValue;
+                    len = UInt16.MaxValue;
                 }
                 ioStream.WriteByte((byte)(len / 256));
                 ioStream.WriteByte((byte)(len & 255));
