@@ -389,19 +389,18 @@ namespace EgWebSvr
             string targetPlcInput = TargetPlcInputListup();
             string targetPlcOutput = TargetPlcOutputListup();
 
-            // This system list repeats the tag constants inline, so it must be updated together
-            // with them; each entry's trailing comma plus the leading "," gives an empty address
-            // field, e.g. "...,6,4,,SERVICE...".
-            string stPage = "SERVICE.EgWebSvr,6,4," +
-                            ",SERVICE.EgWebSvr.Status,3,1,"
-                            + ",SERVICE.EgWebSvr.Error,1,1,"
-                            + ",SERVICE.EgWebSvr.Run,1,1,"
-                            + ",SERVICE.EgWebSvr.Live,7,4,"
-                            + ",SERVICE.EgWebSvr.PageOpenCnt,7,4,"
+            // Each entry's trailing comma plus the leading "," gives an empty address field,
+            // e.g. "...,6,4,,SERVICE...".
+            string stPage = stTG_Base +
+                            "," + stTG_Status
+                            + "," + stTG_Error
+                            + "," + stTG_Run
+                            + "," + stTG_Live
+                            + "," + stTG_PageOpenCnt
                             + "," + stTG_AutoRun;
 
             // サービスインジケータ関連
-            ServiceIndLiveTimer = new System.Timers.Timer(3000 / 3); // 周期LiveTimer生成
+            ServiceIndLiveTimer = new System.Timers.Timer(1000); // 周期LiveTimer生成
             ServiceIndLiveTimer.Elapsed += this.OnTimedLiveIndicaterEvent;
             ServiceIndLiveTimer.Start();
 
