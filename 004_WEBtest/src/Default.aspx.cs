@@ -265,7 +265,7 @@ namespace WEB_test
             }
 
             //一時停止無し
-            int n = EGAPI.EgMailboxSend( "IoSmpl" , "SERVICE.IoSmpl.Run" , 102 , new string[]{} );
+            int n = EGAPI.EgMailboxSend( "IoSmpl" , "SERVICE.IoSmpl.Run" , (int)RTedge.EGDEFINE.EGMSG.EM_SERVICE_RUN , new string[]{} );
 
             ButtonStart.Enabled =false;
             ButtonPause.Enabled =true;
@@ -283,7 +283,7 @@ namespace WEB_test
             }
 
             //一時停止あり
-            int n = EGAPI.EgMailboxSend( "IoSmpl" , "SERVICE.IoSmpl.Run" , 103 , new string[]{} );
+            int n = EGAPI.EgMailboxSend( "IoSmpl" , "SERVICE.IoSmpl.Run" , (int)RTedge.EGDEFINE.EGMSG.EM_SERVICE_PAUSE , new string[]{} );
 
             ButtonStart.Enabled =true;
             ButtonPause.Enabled =false;
